@@ -1,0 +1,13 @@
+namespace OpenNETCF.Win32
+{
+	/// <summary>
+	/// 0x80000000 and above exceed int range, hence the uint base.
+	/// </summary>
+	internal enum RootKeys: uint
+	{
+		ClassesRoot = 0x80000000,
+		CurrentUser = 0x80000001,
+		LocalMachine = 0x80000002,
+		Users = 0x80000003,
+	}
+}
