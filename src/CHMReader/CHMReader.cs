@@ -263,10 +263,8 @@ namespace CHMReader
 
 		private void mnuOpen_Click(object sender, System.EventArgs e)
 		{
-			// Close the previous one if there is one opened...
-			if (chm != null)
-				chm = null;
-
+			// The open file stays until OpenCHMFile replaces it, so a cancelled dialog leaves it
+			// in use.
 			this.openFileDialog.InitialDirectory = GetInitialDir();
 			if ( this.openFileDialog.ShowDialog() == DialogResult.OK)
 			{
@@ -345,11 +343,17 @@ namespace CHMReader
 
 			this.txtTitle1.Text = this.txtTitle2.Text = this.txtTitle3.Text = CHMFileInfo.Name;
 
+			// Mono's TabControl fails when its pages are cleared while a control on one of them has
+			// the focus, so the focus moves to the tab control first.
+			tabControl1.Focus();
 			tabControl1.TabPages.Clear();
 			this.Update();
 
 			m_bContentsInit = false;
+			// Clearing the tree moves its selection off an entry of the previous file.
+			m_bMovingSelection = true;
 			this.tvContents.Nodes.Clear();
+			m_bMovingSelection = false;
 
 			m_bIndexInit = false;
 			this.txtIndex.Text = "";
@@ -388,6 +392,10 @@ namespace CHMReader
 			// Force selection to Contents
 			tabControl1.SelectedIndex = -1;
 			tabControl1.SelectedIndex = tabControl1.TabPages.IndexOf(tabContents);
+			// Mono raises no SelectedIndexChanged for a tab control whose window is not made yet,
+			// as on a start with a file, so the handler is called here too. The m_b...Init flags
+			// make a second call do nothing.
+			tabControl1_SelectedIndexChanged(this, EventArgs.Empty);
 
 			Cursor.Current =Cursors.Default;
 		}
@@ -493,7 +501,7 @@ namespace CHMReader
 					{
 						// Page HTML is written to a fixed temp file and loaded by file URL, so the
 						// anchor can be appended as a fragment. Each page overwrites the last one.
-						string path = @"\Temp\CHMTemp\CHMReader.htm";
+						string path = @"\temp\CHMTemp\CHMReader.htm";
 						if (File.Exists(path))
 							File.Delete(path);
 
@@ -603,6 +611,7 @@ namespace CHMReader
 			    {
 				    // Initialize Contents Tree
 				    this.tvContents.Nodes.Clear();
+				    m_PrevItem = null;
 
 					foreach (TOCItem toc in chm.TableOfContents.TOC)
 						FillTree(toc, this.tvContents.Nodes);
@@ -729,9 +738,10 @@ namespace CHMReader
 		{
 			if (m_bMovingSelection) return;
 
-			// Only selections that are not from the mouse, the keyboard or an unknown source open
-			// a page. Selections made in code elsewhere are already muted by m_bMovingSelection.
-			if (e.Action == TreeViewAction.ByMouse || e.Action == TreeViewAction.ByKeyboard || e.Action == TreeViewAction.Unknown)
+			// Only selections from the mouse, the keyboard or an unknown source open a page; the
+			// other actions, such as expanding or collapsing, return. Selections made in code
+			// elsewhere are already muted by m_bMovingSelection.
+			if (e.Action != TreeViewAction.ByMouse && e.Action != TreeViewAction.ByKeyboard && e.Action != TreeViewAction.Unknown)
 				return;
 
 			if (!m_bInLoop)
@@ -887,8 +897,8 @@ namespace CHMReader
 				{
 					System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem( _hits.DefaultView[i].Row[ "Title" ].ToString() );
 					
-					// Only the last path segment is shown; "\a\b.chm" shows "b.chm".
-					string[] locParts = _hits.DefaultView[i].Row[ "Location" ].ToString().Split( '\\' );
+					// Only the last path segment is shown; "\a\b.chm" and "/a/b.chm" show "b.chm".
+					string[] locParts = _hits.DefaultView[i].Row[ "Location" ].ToString().Split( '\\', '/' );
 					item.SubItems.Add( locParts[locParts.Length-1]);
 					item.SubItems.Add ( _hits.DefaultView[i].Row[ "Rating" ].ToString() );
 					this.lvSearch.Items.Add( item );
