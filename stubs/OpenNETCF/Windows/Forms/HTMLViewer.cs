@@ -133,9 +133,6 @@ namespace OpenNETCF.Windows.Forms
 		{
 			if (!m_Anchors.ContainsKey(name))
 				return;
-			// From the end the text scrolls back until the anchor's line is at the top.
-			m_Text.SelectionStart = m_Text.Text.Length;
-			m_Text.ScrollToCaret();
 			m_Text.SelectionStart = (int) m_Anchors[name];
 			m_Text.SelectionLength = 0;
 			m_Text.ScrollToCaret();
