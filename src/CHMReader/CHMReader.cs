@@ -252,7 +252,11 @@ namespace CHMReader
 				// shell\open\command : "\Program Files\CHMReader.Net\CHMReader.Net.exe" "%1"
 				OpenNETCF.Win32.RegistryKey rkChmFileSO = rkChmFile.CreateSubKey(@"Shell\Open\Command");
 				rkChmFileSO.SetValue("", "\"" + @"\Program Files\CHMReader.Net\CHMReader.Net.exe" + "\" " + "\"" + @"%1" + "\"");
-				
+				rkChmFileSO.Close();
+				rkChmFileIcon.Close();
+				rkChmFile.Close();
+				rkDotHLP.Close();
+				rkey.Close();
 			}
 			catch (Exception)
 			{
@@ -402,6 +406,10 @@ namespace CHMReader
 
 		private TOCItem FindTOCItem(string Url)
 		{
+			// A file without contents leaves the tree empty, so no entry matches.
+			if (this.tvContents.Nodes.Count == 0)
+				return null;
+
 			// Tag of the root node is the first item in the Next/Prev chain that FillTree threads,
 			// so the search below walks every entry in reading order.
 			TOCItem toc = (TOCItem) this.tvContents.Nodes[0].Tag;
@@ -788,7 +796,7 @@ namespace CHMReader
 		{
 			Cursor.Current = Cursors.WaitCursor;
 			int pos = -1;
-			int length = this.txtIndex.Text.Length;
+			int length = this.txtIndex.Text.Trim().Length;
 			string search = this.txtIndex.Text.Trim().ToLower();
 			foreach (string item in this.lbIndex.Items)
 			{
@@ -797,7 +805,7 @@ namespace CHMReader
 				s = s.ToLower();
 				// Entries shorter than the typed text are skipped so that Substring stays in
 				// range. The first entry whose start matches, ignoring case, is selected.
-				if (this.txtIndex.Text.Length > s.Length)
+				if (length > s.Length)
 					continue;
 
 				if (s.Substring(0, length) == search)

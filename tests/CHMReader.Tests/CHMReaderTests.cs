@@ -15,6 +15,10 @@ namespace CHMReader.Tests
 		/// </summary>
 		private ArrayList m_Pages = new ArrayList();
 		private bool m_NavEnabled = false;
+		/// <summary>
+		/// The link that the first page view follows instead of pressing >; null presses >.
+		/// </summary>
+		private string m_Link = null;
 
 		public CHMReaderTests()
 		{
@@ -95,6 +99,22 @@ namespace CHMReader.Tests
 		}
 
 		[Fact]
+		public void ALinkOnAnIndexPageOpensInAFileWithoutContents()
+		{
+			string noContents = Path.Combine(Path.GetDirectoryName(Sample.Path), "notoc.chm");
+			typeof(CHMReader).GetMethod("OpenCHMFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m_Form, new object[] { new FileInfo(noContents) });
+			((TabControl) Field("tabControl1")).SelectedIndex = 0;
+			m_Link = "colors.htm";
+			Timer timer = StartReadingPages();
+			ListBox index = (ListBox) Field("lbIndex");
+			index.SelectedIndex = index.Items.IndexOf("Introduction");
+			timer.Stop();
+
+			Assert.Equal(new object[] { @"notoc.chm\Introduction", @"notoc.chm\Introduction" }, m_Pages.ToArray());
+			Assert.Contains("Red is a warm color", File.ReadAllText(@"\temp\CHMTemp\CHMReader.htm"));
+		}
+
+		[Fact]
 		public void OpeningASecondFileOpensNoPage()
 		{
 			Timer timer = StartReadingPages();
@@ -106,7 +126,8 @@ namespace CHMReader.Tests
 		}
 
 		/// <summary>
-		/// Notes the open page view's title; presses > in the first view and closes the next.
+		/// Notes the open page view's title; presses > or follows m_Link in the first view and
+		/// closes the next.
 		/// </summary>
 		private void ReadPage(object sender, EventArgs e)
 		{
@@ -118,7 +139,9 @@ namespace CHMReader.Tests
 				m_Pages.Add(((TextBox) Sample.Field(view, "lbCHMTitle")).Text);
 				MenuItem next = (MenuItem) Sample.Field(view, "mnuNext");
 				m_NavEnabled = next.Enabled;
-				if (m_Pages.Count == 1)
+				if ((m_Pages.Count == 1) && (m_Link != null))
+					view.GetType().GetMethod("HTML_HotSpotClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, new OpenNETCF.Windows.Forms.HotSpotClickEventArgs(m_Link) });
+				else if (m_Pages.Count == 1)
 					next.PerformClick();
 				else
 					view.Close();
