@@ -796,8 +796,8 @@ namespace CHMReader
 		{
 			Cursor.Current = Cursors.WaitCursor;
 			int pos = -1;
-			int length = this.txtIndex.Text.Trim().Length;
 			string search = this.txtIndex.Text.Trim().ToLower();
+			int length = search.Length;
 			foreach (string item in this.lbIndex.Items)
 			{
 				pos++;

@@ -75,6 +75,14 @@ namespace CHMReader.Tests
 			Assert.Equal("Introduction", hits.Items[1].Text);
 		}
 
+		/// <summary>
+		/// Opens the file as File > Open does.
+		/// </summary>
+		private void OpenFile(string path)
+		{
+			typeof(CHMReader).GetMethod("OpenCHMFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m_Form, new object[] { new FileInfo(path) });
+		}
+
 		private Timer StartReadingPages()
 		{
 			Timer timer = new Timer();
@@ -101,8 +109,7 @@ namespace CHMReader.Tests
 		[Fact]
 		public void ALinkOnAnIndexPageOpensInAFileWithoutContents()
 		{
-			string noContents = Path.Combine(Path.GetDirectoryName(Sample.Path), "notoc.chm");
-			typeof(CHMReader).GetMethod("OpenCHMFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m_Form, new object[] { new FileInfo(noContents) });
+			OpenFile(Path.Combine(Path.GetDirectoryName(Sample.Path), "notoc.chm"));
 			((TabControl) Field("tabControl1")).SelectedIndex = 0;
 			m_Link = "colors.htm";
 			Timer timer = StartReadingPages();
@@ -118,7 +125,7 @@ namespace CHMReader.Tests
 		public void OpeningASecondFileOpensNoPage()
 		{
 			Timer timer = StartReadingPages();
-			typeof(CHMReader).GetMethod("OpenCHMFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m_Form, new object[] { new FileInfo(Sample.Path) });
+			OpenFile(Sample.Path);
 			timer.Stop();
 
 			Assert.Empty(m_Pages);
