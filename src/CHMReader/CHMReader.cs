@@ -723,8 +723,7 @@ namespace CHMReader
 
 		private void FillTree(TOCItem Item, System.Windows.Forms.TreeNodeCollection ParentNode)
 		{
-			string name = Item.Name;
-			TreeNode newparent = new TreeNode(name);
+			TreeNode newparent = new TreeNode(Item.Name);
 			newparent.Tag = Item;
 	
 			// m_PrevItem links each item to the one added just before it, depth first, so Next and
@@ -801,8 +800,7 @@ namespace CHMReader
 			foreach (string item in this.lbIndex.Items)
 			{
 				pos++;
-				string s = item;
-				s = s.ToLower();
+				string s = item.ToLower();
 				// Entries shorter than the typed text are skipped so that Substring stays in
 				// range. The first entry whose start matches, ignoring case, is selected.
 				if (length > s.Length)
