@@ -440,18 +440,17 @@ namespace CHMReader
 			return null;
 		}
 
-		private void DisplayPage(string _Url, string Title)
+		private void DisplayPage(string Url, string Title)
 		{
-			DisplayPage(_Url, Title, false);
+			DisplayPage(Url, Title, false);
 		}
 
-		private void DisplayPage(string _Url, string Title, bool bEnableNavButtons)
+		private void DisplayPage(string Url, string Title, bool bEnableNavButtons)
 		{
-			string Url = _Url;
 			bool bClose = false;
 			string fname = "";
 
-			if (_Url == "")
+			if (Url == "")
 			{
 				return;
 			}
